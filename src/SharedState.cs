@@ -1,0 +1,6 @@
+using System.Collections;
+
+internal class SharedState
+{
+	internal static Hashtable Entries;
+}
