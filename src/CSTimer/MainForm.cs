@@ -301,6 +301,11 @@ namespace CSTimer
 			}
 		}
 
+		private void OnMouseDown(object sender, MouseEventArgs e)
+		{
+			mouseOffset=new Point(-e.X,-e.Y);
+		}
+
 		private void OnMouseMove(object sender, MouseEventArgs e)
 		{
 			if( e.Button == MouseButtons.Left)
@@ -551,8 +556,8 @@ namespace CSTimer
 					{
 						countDown=true;running=false;
 						tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.FromTicks(0);
-						countDownTimeSpan=TimeSpan.FromSeconds(tsd.ts);
-						ticks=countDownSeconds=tsd.ts;
+						countDownTimeSpan=TimeSpan.FromSeconds(tsd.TotalSeconds);
+						ticks=countDownSeconds=tsd.TotalSeconds;
 						clockMode=false;
 					}
 					tsd.Dispose();
@@ -564,8 +569,8 @@ namespace CSTimer
 					if(tsd.DialogResult==DialogResult.OK)
 					{
 						clockModeItem.PerformClick();
-						alarmSeconds=tsd.ts;
-						alarmSet=tsd.sa;
+						alarmSeconds=tsd.TotalSeconds;
+						alarmSet=tsd.AlarmSet;
 					}
 					tsd.Dispose();
 					break;
