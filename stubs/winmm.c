@@ -1,0 +1,13 @@
+/*
+ * Stand-in for winmm.dll, which these machines lack: AlarmDialog's PlaySound plays nothing here,
+ * reports on stderr the file it was asked to play, and returns success. Built into libwinmm.so,
+ * which Mono loads for "winmm.dll".
+ */
+#include <stdio.h>
+#include <stdint.h>
+
+int64_t PlaySound(const char *name, int64_t module, int64_t flags)
+{
+	fprintf(stderr, "PlaySound: %s\n", name);
+	return 1;
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using CSTimer;
+using Xunit;
+
+// The test run keeps its registry apart from the user's: tests.runsettings points HOME into the build folder.
+public class MainFormTests
+{
+	const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+	static object Get(object o, string name)
+	{
+		return o.GetType().GetField(name, All).GetValue(o);
+	}
+
+	static void Set(object o, string name, object v)
+	{
+		o.GetType().GetField(name, All).SetValue(o, v);
+	}
+
+	static void Call(object o, string name, params object[] args)
+	{
+		o.GetType().GetMethod(name, All).Invoke(o, args);
+	}
+
+	// A first run: no values under the program's key, then the form as Main would show it.
+	static Form NewMain()
+	{
+		Registry.CurrentUser.DeleteSubKeyTree("Software\\Programming.de\\SharpTimer", false);
+		Form f = (Form)Activator.CreateInstance(typeof(LED).Assembly.GetType("CSTimer.MainForm"), true);
+		f.Show();
+		return f;
+	}
+
+	static void Click(Form f, string text)
+	{
+		f.ContextMenu.MenuItems.Cast<MenuItem>().First(m => m.Text == text).PerformClick();
+	}
+
+	static string Tick(Form f)
+	{
+		Call(f, "Ticker", null, EventArgs.Empty);
+		return (string)Get(f, "output");
+	}
+
+	// Acts on the dialog of type T once the form under test has opened it.
+	static void OnDialog<T>(Action<T> act) where T : Form
+	{
+		Timer t = new Timer();
+		t.Interval = 50;
+		t.Tick += (s, e) =>
+		{
+			T d = Application.OpenForms.OfType<T>().FirstOrDefault();
+			if(d != null && d.Visible)
+			{
+				t.Dispose();
+				act(d);
+			}
+		};
+		t.Start();
+	}
+
+	[Fact]
+	public void StopwatchCountsUpStopsAndResets()
+	{
+		Form f = NewMain();
+		Assert.Equal("00:00:00", Tick(f));
+		Click(f, "Start\t1");
+		Set(f, "startTime", DateTime.Now.AddSeconds(-5));
+		Assert.Equal("00:00:05", Tick(f));
+		Click(f, "Stop\t2");
+		Set(f, "startTime", DateTime.Now.AddSeconds(-60));
+		Assert.Equal("00:00:05", Tick(f));
+		Click(f, "Reset\t3");
+		Assert.Equal("00:00:00", Tick(f));
+		f.Dispose();
+	}
+
+	[Fact]
+	public void SetCountDownTakesTheDialogsSeconds()
+	{
+		Form f = NewMain();
+		OnDialog<TimerSetDialog>(d =>
+		{
+			((NumericUpDown)Get(d, "minuteSpinner")).Value = 2;
+			((NumericUpDown)Get(d, "secondSpinner")).Value = 5;
+			((Button)d.AcceptButton).PerformClick();
+		});
+		Click(f, "Set Count Down");
+		Assert.Equal(125, Get(f, "countDownSeconds"));
+		Assert.Equal("00:02:05", Tick(f));
+		f.Dispose();
+	}
+
+	[Fact]
+	public void SetAlarmClockTakesTheDialogsTimeAndMark()
+	{
+		Form f = NewMain();
+		OnDialog<TimerSetDialog>(d =>
+		{
+			((NumericUpDown)Get(d, "hourSpinner")).Value = 7;
+			((NumericUpDown)Get(d, "minuteSpinner")).Value = 30;
+			((CheckBox)Get(d, "checkBox")).Checked = true;
+			((Button)d.AcceptButton).PerformClick();
+		});
+		Click(f, "Set Alarm Clock");
+		Assert.Equal(7 * 3600 + 30 * 60, Get(f, "alarmSeconds"));
+		Assert.Equal(true, Get(f, "alarmSet"));
+		Assert.Equal(true, Get(f, "clockMode"));
+		f.Dispose();
+	}
+}
