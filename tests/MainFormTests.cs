@@ -26,10 +26,11 @@ public class MainFormTests
 		o.GetType().GetMethod(name, All).Invoke(o, args);
 	}
 
-	// A first run: no values under the program's key, then the form as Main would show it.
-	static Form NewMain()
+	// The form as Main would show it; by default on a first run, with no values under the program's key.
+	static Form NewMain(bool firstRun = true)
 	{
-		Registry.CurrentUser.DeleteSubKeyTree("Software\\Programming.de\\SharpTimer", false);
+		if(firstRun)
+			Registry.CurrentUser.DeleteSubKeyTree("Software\\Programming.de\\SharpTimer", false);
 		Form f = (Form)Activator.CreateInstance(typeof(LED).Assembly.GetType("CSTimer.MainForm"), true);
 		f.Show();
 		return f;
@@ -110,6 +111,22 @@ public class MainFormTests
 		Assert.Equal(7 * 3600 + 30 * 60, Get(f, "alarmSeconds"));
 		Assert.Equal(true, Get(f, "alarmSet"));
 		Assert.Equal(true, Get(f, "clockMode"));
+		f.Dispose();
+	}
+
+	[Fact]
+	public void FirstRunCountsDownFromAMinuteAndKeepsIt()
+	{
+		Form f = NewMain();
+		Click(f, "Count Down");
+		Assert.Equal("00:01:00", Tick(f));
+		Click(f, "Start\t1");
+		Set(f, "startTime", DateTime.Now.AddSeconds(-14.5));
+		Assert.Equal("00:00:45", Tick(f));
+		Click(f, "Reset\t3");
+		f.Close();
+		f = NewMain(false);
+		Assert.Equal("00:01:00", Tick(f));
 		f.Dispose();
 	}
 }

@@ -208,38 +208,38 @@ namespace CSTimer
 				string data;
 				RegistryKey regKey=Registry.CurrentUser;
 				regKey=regKey.CreateSubKey("Software\\Programming.de\\SharpTimer");
-				color1=Color.FromArgb((int)  regKey.GetValue("Color1",color1));
-				color2=Color.FromArgb((int)  regKey.GetValue("Color2",color2));
-				color3=Color.FromArgb((int)  regKey.GetValue("Color3",color3));
+				color1=Color.FromArgb((int)  regKey.GetValue("Color1",color1.ToArgb()));
+				color2=Color.FromArgb((int)  regKey.GetValue("Color2",color2.ToArgb()));
+				color3=Color.FromArgb((int)  regKey.GetValue("Color3",color3.ToArgb()));
 				alarmSeconds=(int)regKey.GetValue("AlarmSeconds",0);
-				data=(string)regKey.GetValue("CountDown",countDown);
+				data=(string)regKey.GetValue("CountDown",countDown.ToString());
 				if(data.ToLower()=="true")
 					countDown=true;
-				data=(string)regKey.GetValue("ClockMode",clockMode);
+				data=(string)regKey.GetValue("ClockMode",clockMode.ToString());
 				if(data.ToLower()=="true")
 					clockMode=true;
-				data=(string)regKey.GetValue("Sound",sound);
+				data=(string)regKey.GetValue("Sound",sound.ToString());
 				if(data.ToLower()=="false")
 					sound=false;
-				data=(string)regKey.GetValue("Repeat",repeat);
+				data=(string)regKey.GetValue("Repeat",repeat.ToString());
 				if(data.ToLower()=="true")
 					repeat=true;
-				data=(string)regKey.GetValue("Launch",launch);
+				data=(string)regKey.GetValue("Launch",launch.ToString());
 				if(data.ToLower()=="true")
 					launch=true;
-				data=(string)regKey.GetValue("Top",top);
+				data=(string)regKey.GetValue("Top",top.ToString());
 				if(data.ToLower()=="false")
 					top=false;
-				data=(string)regKey.GetValue("Transparent",transparent);
+				data=(string)regKey.GetValue("Transparent",transparent.ToString());
 				if(data.ToLower()=="true")
 					transparent=true;
-				data=(string)regKey.GetValue("Flash",flash);
+				data=(string)regKey.GetValue("Flash",flash.ToString());
 				if(data.ToLower()=="false")
 					flash=false;
-				data=(string)regKey.GetValue("Taskbar",taskbar);
+				data=(string)regKey.GetValue("Taskbar",taskbar.ToString());
 				if(data.ToLower()=="true")
 					taskbar=true;
-				data=(string)regKey.GetValue("AlarmSet",alarmSet);
+				data=(string)regKey.GetValue("AlarmSet",alarmSet.ToString());
 				if(data.ToLower()=="true")
 					alarmSet=true;
 				
