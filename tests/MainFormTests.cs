@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -23,7 +24,7 @@ public class MainFormTests
 
 	static void Call(object o, string name, params object[] args)
 	{
-		o.GetType().GetMethod(name, All).Invoke(o, args);
+		o.GetType().GetMethod(name, All | BindingFlags.DeclaredOnly).Invoke(o, args);
 	}
 
 	// The form as Main would show it; by default on a first run, with no values under the program's key.
@@ -127,6 +128,31 @@ public class MainFormTests
 		f.Close();
 		f = NewMain(false);
 		Assert.Equal("00:01:00", Tick(f));
+		f.Dispose();
+	}
+
+	[Fact]
+	public void ColorsOkTakesTheClickedSchemeAndEscapeKeepsTheColors()
+	{
+		Form f = NewMain();
+		Color[] chosen = null;
+		OnDialog<ColorsDialog>(d =>
+		{
+			Rectangle r = ((Rectangle[])Get(d, "r"))[1];
+			Call(d, "OnMouseDown", d, new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + 5, 0));
+			chosen = (Color[])Get(d, "cs2");
+			((Button)d.AcceptButton).PerformClick();
+		});
+		Click(f, "Colors");
+		Assert.Equal(chosen, new[] {(Color)Get(f, "color1"), (Color)Get(f, "color2"), (Color)Get(f, "color3")});
+		OnDialog<ColorsDialog>(d =>
+		{
+			Rectangle r = ((Rectangle[])Get(d, "r"))[3];
+			Call(d, "OnMouseDown", d, new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + 5, 0));
+			Call(d, "OnKeyDown", d, new KeyEventArgs(Keys.Escape));
+		});
+		Click(f, "Colors");
+		Assert.Equal(chosen, new[] {(Color)Get(f, "color1"), (Color)Get(f, "color2"), (Color)Get(f, "color3")});
 		f.Dispose();
 	}
 }

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Drawing;
+using System.Resources;
 using System.Windows.Forms;
 
 namespace CSTimer
@@ -40,6 +41,126 @@ namespace CSTimer
 		/// </summary>
 		private Color[] cs1, cs2, cs3, cs4, cs5, cs6, cs7;
 		private Color[][] cs;
+
+		public ColorsDialog()
+		{
+			Text = "Colors";
+			Size = new Size(310, 295);
+			MinimizeBox = false;
+			MaximizeBox = false;
+			FormBorderStyle = FormBorderStyle.FixedToolWindow;
+			ShowInTaskbar = false;
+			TopMost = true;
+			KeyPreview = true;
+			Opacity = opa;
+			CenterToScreen();
+
+			// the six fixed schemes (background, unlit, lit), then the custom one that InitializeValues fills
+			cs1 = new Color[] {Color.DarkRed, Color.Crimson, Color.Yellow};
+			cs2 = new Color[] {Color.Black, Color.DarkGreen, Color.Lime};
+			cs3 = new Color[] {Color.Black, Color.MidnightBlue, Color.DeepSkyBlue};
+			cs4 = new Color[] {Color.Black, Color.SaddleBrown, Color.Orange};
+			cs5 = new Color[] {Color.DarkSlateGray, Color.DimGray, Color.White};
+			cs6 = new Color[] {Color.Navy, Color.RoyalBlue, Color.Cyan};
+			cs7 = new Color[3];
+			cs = new Color[7][];
+
+			// seven samples side by side, each as large as LED draws a digit
+			led = new LED();
+			dig = new bool[7];
+			r = new Rectangle[7];
+			top = 12;
+			size = new Size(20, 33);
+			for(int i = 0; i < 7; i++)
+				r[i] = new Rectangle(new Point(24 + i * 40, top), size);
+
+			gB1 = new GroupBox();
+			gB1.Text = "Scheme";
+			gB1.Location = new Point(5, 50);
+			gB1.Size = new Size(292, 80);
+			trackBar = new TrackBar();
+			trackBar.Minimum = 0;
+			trackBar.Maximum = 6;
+			trackBar.LargeChange = 1;
+			trackBar.Value = 6;
+			trackBar.Location = new Point(16, 15);
+			trackBar.Width = 267;
+			label4 = new Label();
+			label4.Text = "Presets";
+			label4.Location = new Point(10, 58);
+			label5 = new Label();
+			label5.Text = "Custom";
+			label5.Location = new Point(240, 58);
+			label4.AutoSize = label5.AutoSize = true;
+			gB1.Controls.Add(trackBar);
+			gB1.Controls.Add(label4);
+			gB1.Controls.Add(label5);
+			Controls.Add(gB1);
+
+			gB2 = new GroupBox();
+			gB2.Text = "Custom";
+			gB2.Location = new Point(5, 135);
+			gB2.Size = new Size(292, 75);
+			label1 = new Label();
+			label1.Text = "Background";
+			label1.Location = new Point(10, 20);
+			label2 = new Label();
+			label2.Text = "Unlit";
+			label2.Location = new Point(110, 20);
+			label3 = new Label();
+			label3.Text = "Lit";
+			label3.Location = new Point(200, 20);
+			label1.AutoSize = label2.AutoSize = label3.AutoSize = true;
+			color1Button = new Button();
+			color1Button.Location = new Point(10, 40);
+			color2Button = new Button();
+			color2Button.Location = new Point(110, 40);
+			color3Button = new Button();
+			color3Button.Location = new Point(200, 40);
+			color1Button.Size = color2Button.Size = color3Button.Size = new Size(60, 22);
+			color1Button.FlatStyle = color2Button.FlatStyle = color3Button.FlatStyle = FlatStyle.Popup;
+			color1Button.Click += new EventHandler(ColorButton_Click);
+			color2Button.Click += new EventHandler(ColorButton_Click);
+			color3Button.Click += new EventHandler(ColorButton_Click);
+			gB2.Controls.Add(label1);
+			gB2.Controls.Add(label2);
+			gB2.Controls.Add(label3);
+			gB2.Controls.Add(color1Button);
+			gB2.Controls.Add(color2Button);
+			gB2.Controls.Add(color3Button);
+			Controls.Add(gB2);
+
+			okButton = new Button();
+			okButton.Text = "OK";
+			ResourceManager resm = new ResourceManager("res", this.GetType().Assembly);
+			okButton.Image = (Image)resm.GetObject("OK");
+			okButton.Size = new Size(100, 32);
+			okButton.Location = new Point(102, 220);
+			okButton.FlatStyle = FlatStyle.Popup;
+			okButton.ImageAlign = ContentAlignment.MiddleLeft;
+			okButton.Click += new EventHandler(OkButton_Click);
+			okButton.DialogResult = DialogResult.OK;
+			AcceptButton = okButton;
+			Controls.Add(okButton);
+
+			timer1 = new System.Windows.Forms.Timer();
+			timer1.Interval = 400;
+			timer1.Tick += new EventHandler(Ticker);
+			timer1.Start();
+			opaTimer = new System.Windows.Forms.Timer();
+			opaTimer.Interval = 25;
+			opaTimer.Tick += new EventHandler(OpaTicker);
+			opaTimer.Start();
+
+			Paint += new PaintEventHandler(OnPaint);
+			MouseDown += new MouseEventHandler(OnMouseDown);
+			MouseUp += new MouseEventHandler(OnMouseUp);
+			MouseMove += new MouseEventHandler(OnMouseMove);
+			KeyDown += new KeyEventHandler(OnKeyDown);
+			SetStyle(ControlStyles.UserPaint, true);
+			SetStyle(ControlStyles.AllPaintingInWmPaint, true);
+			SetStyle(ControlStyles.DoubleBuffer, true);
+		}
 		private void OnMouseDown(object sender, MouseEventArgs e)
 		{
 			Point p = new Point(e.X, e.Y);
