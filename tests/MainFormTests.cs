@@ -155,4 +155,33 @@ public class MainFormTests
 		Assert.Equal(chosen, new[] {(Color)Get(f, "color1"), (Color)Get(f, "color2"), (Color)Get(f, "color3")});
 		f.Dispose();
 	}
+
+	[Fact]
+	public void CountDownAtZeroOpensTheAlarmAndKeepsItsChoices()
+	{
+		Form f = NewMain();
+		OnDialog<TimerSetDialog>(d =>
+		{
+			((NumericUpDown)Get(d, "minuteSpinner")).Value = 0;
+			((NumericUpDown)Get(d, "secondSpinner")).Value = 5;
+			((Button)d.AcceptButton).PerformClick();
+		});
+		Click(f, "Set Count Down");
+		string title = null;
+		OnDialog<AlarmDialog>(d =>
+		{
+			title = d.Text;
+			((CheckBox)Get(d, "checkBox2")).Checked = true;
+			((NumericUpDown)Get(d, "spinner")).Value = 7;
+			((Button)d.AcceptButton).PerformClick();
+		});
+		Click(f, "Start\t1");
+		Set(f, "startTime", DateTime.Now.AddSeconds(-6));
+		Tick(f);
+		Assert.Equal("00:00:05 Countdown finished!", title);
+		Assert.Equal(true, Get(f, "repeat"));
+		Assert.Equal(7, Get(f, "repeatSec"));
+		Assert.Equal("00:00:05", Tick(f));
+		f.Dispose();
+	}
 }
