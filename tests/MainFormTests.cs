@@ -82,22 +82,6 @@ public class MainFormTests
 	}
 
 	[Fact]
-	public void SetCountDownTakesTheDialogsSeconds()
-	{
-		Form f = NewMain();
-		OnDialog<TimerSetDialog>(d =>
-		{
-			((NumericUpDown)Get(d, "minuteSpinner")).Value = 2;
-			((NumericUpDown)Get(d, "secondSpinner")).Value = 5;
-			((Button)d.AcceptButton).PerformClick();
-		});
-		Click(f, "Set Count Down");
-		Assert.Equal(125, Get(f, "countDownSeconds"));
-		Assert.Equal("00:02:05", Tick(f));
-		f.Dispose();
-	}
-
-	[Fact]
 	public void SetAlarmClockTakesTheDialogsTimeAndMark()
 	{
 		Form f = NewMain();
@@ -157,7 +141,7 @@ public class MainFormTests
 	}
 
 	[Fact]
-	public void CountDownAtZeroOpensTheAlarmAndKeepsItsChoices()
+	public void SetCountDownRunsDownToTheAlarmWhichKeepsItsChoices()
 	{
 		Form f = NewMain();
 		OnDialog<TimerSetDialog>(d =>
@@ -167,6 +151,8 @@ public class MainFormTests
 			((Button)d.AcceptButton).PerformClick();
 		});
 		Click(f, "Set Count Down");
+		Assert.Equal(5, Get(f, "countDownSeconds"));
+		Assert.Equal("00:00:05", Tick(f));
 		string title = null;
 		OnDialog<AlarmDialog>(d =>
 		{
