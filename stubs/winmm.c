@@ -6,7 +6,7 @@
 #include <stdio.h>
 #include <stdint.h>
 
-int64_t PlaySound(const char *name, int64_t module, int64_t flags)
+int PlaySound(const char *name, void *module, uint32_t flags)
 {
 	fprintf(stderr, "PlaySound: %s\n", name);
 	return 1;

@@ -48,21 +48,27 @@ public class MainFormTests
 		return (string)Get(f, "output");
 	}
 
-	// Acts on the dialog of type T once the form under test has opened it.
-	static void OnDialog<T>(Action<T> act) where T : Form
+	// Acts on the dialog of type T (and title, if given) once the form under test has opened it.
+	static void OnDialog<T>(Action<T> act, string title = null) where T : Form
 	{
 		Timer t = new Timer();
 		t.Interval = 50;
 		t.Tick += (s, e) =>
 		{
-			T d = Application.OpenForms.OfType<T>().FirstOrDefault();
-			if(d != null && d.Visible)
+			T d = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && (title == null || x.Text == title));
+			if(d != null)
 			{
 				t.Dispose();
 				act(d);
 			}
 		};
 		t.Start();
+	}
+
+	// A key as the window system hands it to the focused control c.
+	static void Key(Control c, Keys k)
+	{
+		typeof(Control).GetMethod("ProcessKeyMessage", All).Invoke(c, new object[] {Message.Create(c.Handle, 0x100, (IntPtr)k, IntPtr.Zero)});
 	}
 
 	[Fact]
@@ -144,6 +150,18 @@ public class MainFormTests
 	public void SetCountDownRunsDownToTheAlarmWhichKeepsItsChoices()
 	{
 		Form f = NewMain();
+		bool escaped = false;
+		OnDialog<TimerSetDialog>(d =>
+		{
+			((NumericUpDown)Get(d, "secondSpinner")).Value = 9;
+			Key((Control)d.AcceptButton, Keys.Escape);
+			escaped = !d.Visible;
+			if(!escaped)
+				d.Close();
+		});
+		Click(f, "Set Count Down");
+		Assert.True(escaped);
+		Assert.Equal(60, Get(f, "countDownSeconds"));
 		OnDialog<TimerSetDialog>(d =>
 		{
 			((NumericUpDown)Get(d, "minuteSpinner")).Value = 0;
@@ -153,21 +171,52 @@ public class MainFormTests
 		Click(f, "Set Count Down");
 		Assert.Equal(5, Get(f, "countDownSeconds"));
 		Assert.Equal("00:00:05", Tick(f));
-		string title = null;
+		string title = null, shown = null;
 		OnDialog<AlarmDialog>(d =>
 		{
 			title = d.Text;
+			shown = Tick(f);
 			((CheckBox)Get(d, "checkBox2")).Checked = true;
 			((NumericUpDown)Get(d, "spinner")).Value = 7;
 			((Button)d.AcceptButton).PerformClick();
 		});
+		// paused once on the way, which must not shorten the next run
 		Click(f, "Start\t1");
-		Set(f, "startTime", DateTime.Now.AddSeconds(-6));
+		Set(f, "startTime", DateTime.Now.AddSeconds(-2));
+		Tick(f);
+		Click(f, "Stop\t2");
+		Tick(f);
+		Click(f, "Start\t1");
+		Set(f, "startTime", DateTime.Now.AddSeconds(-4));
 		Tick(f);
 		Assert.Equal("00:00:05 Countdown finished!", title);
+		Assert.Equal("00:00:00", shown);
 		Assert.Equal(true, Get(f, "repeat"));
 		Assert.Equal(7, Get(f, "repeatSec"));
 		Assert.Equal("00:00:05", Tick(f));
+		Click(f, "Start\t1");
+		Set(f, "startTime", DateTime.Now.AddSeconds(-1.5));
+		Assert.Equal("00:00:03", Tick(f));
 		f.Dispose();
+	}
+
+	[Fact]
+	public void AlarmRepeatsOnceTheRepeatTimeDropsBelowTheTimeGoneAndReportsAMissingProgram()
+	{
+		AlarmDialog d = new AlarmDialog();
+		d.InitializeValues(5, false, true, true, 7, "alarm.wav", true, "/nonexistent/program");
+		d.Show();
+		string shown = null;
+		OnDialog<Form>(m => { shown = m.Text; m.Close(); }, "Launch failed");
+		for(int i = 0; i < 30; i++)
+			Call(d, "Ticker", null, EventArgs.Empty);
+		Assert.Equal("Launch failed", shown);
+		object played = Get(d, "oThread");
+		((NumericUpDown)Get(d, "spinner")).Value = 2;
+		Call(d, "Ticker", null, EventArgs.Empty);
+		Call(d, "Ticker", null, EventArgs.Empty);
+		Assert.NotSame(played, Get(d, "oThread"));
+		((Button)d.AcceptButton).PerformClick();
+		d.Dispose();
 	}
 }

@@ -62,6 +62,7 @@ namespace CSTimer
 			// opa starts at 0, so the form is invisible until OpaTicker has raised it.
 			Opacity = opa;
 			CenterToScreen();
+			KeyPreview = true;
 			KeyDown += new KeyEventHandler(OnKeyDown);
 
 
@@ -168,6 +169,7 @@ namespace CSTimer
 				button.Show();
 				label4.Show();
 				button.DialogResult = DialogResult.OK;
+				urlButton.DialogResult = DialogResult.None;
 				this.AcceptButton = button;
 			}
 			else
@@ -206,6 +208,13 @@ namespace CSTimer
 			Opacity = opa;
 			if(opa >= 1)
 				opaTimer.Dispose();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+				timer1.Dispose();
+			base.Dispose(disposing);
 		}
 
 		void OnKeyDown(Object sender, KeyEventArgs e)

@@ -36,7 +36,7 @@ public class AlarmDialog : System.Windows.Forms.Form
 
 
 	[DllImport("winmm.dll")]
-	public static extern long PlaySound(string lpszName, long hModule, long dwFlags);
+	public static extern bool PlaySound(string lpszName, IntPtr hModule, int dwFlags);
 
 
 	private int m_nCurrentPriority = 3;
@@ -44,7 +44,7 @@ public class AlarmDialog : System.Windows.Forms.Form
 
 	private void PlayASound()
 	{
-		PlaySound(this.soundFile, 0, 0);
+		PlaySound(this.soundFile, IntPtr.Zero, 0);
 		m_nCurrentPriority = 3;
 		oThread.Abort();
 	}
@@ -294,7 +294,7 @@ public void InitializeValues(int seconds, bool clockMode, bool sound, bool repea
 
 		if(sound)
 		{
-			if(repeat && ((repeatTicker == repeatSec*10 || (startFirst && ticker < 2)) && !playRep)
+			if(repeat && ((repeatTicker >= repeatSec*10 || (startFirst && ticker < 2)) && !playRep)
 				|| !repeat && !played && ticker > 1)
 			{
 				startFirst = false;
@@ -311,7 +311,14 @@ public void InitializeValues(int seconds, bool clockMode, bool sound, bool repea
 			if(launch && !launched && launchProgram.Length > 0)
 			{
 				launched = true;
-				Process.Start(launchProgram);
+				try
+				{
+					Process.Start(launchProgram);
+				}
+				catch(Exception)
+				{
+					MessageBox.Show("The program \"" + launchProgram + "\" could not be started.", "Launch failed", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				}
 			}
 		}
 	}
@@ -337,10 +344,12 @@ public void InitializeValues(int seconds, bool clockMode, bool sound, bool repea
 		g.FillRectangle(grSwitched? gradientBrush2 : gradientBrush1, 0, 0, r.Width, 80);
 		g.FillRectangle(grSwitched? gradientBrush1 : gradientBrush2, 0, 80, r.Width, 80);
 
-		g.DrawString("ALARM", new Font("Arial", 40, FontStyle.Bold), new SolidBrush(Color.FromArgb(80, 255, 255, 0)),
-			42, 8 - y1);
+		Font f = new Font("Arial", 40, FontStyle.Bold);
+		SolidBrush b = new SolidBrush(Color.FromArgb(80, 255, 255, 0));
+		g.DrawString("ALARM", f, b, 42, 8 - y1);
 		
 		grfx.DrawImage(i, x, tempy1);
+		f.Dispose(); b.Dispose(); g.Dispose(); i.Dispose(); grfx.Dispose();
 	}
 
    //

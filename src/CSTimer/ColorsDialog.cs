@@ -220,8 +220,8 @@ namespace CSTimer
 
 		void Ticker(Object sender, System.EventArgs e)
 		{
-			// tick goes back to 0 after it passes 9, and each step repaints all samples.
-			if(tick > 9)
+			// tick goes back to 0 after 9, and each step repaints all samples.
+			if(tick >= 9)
 				tick = 0;
 			else
 				tick++;
@@ -235,6 +235,13 @@ namespace CSTimer
 			Opacity = opa;
 			if(opa >= 1)
 				opaTimer.Dispose();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+				timer1.Dispose();
+			base.Dispose(disposing);
 		}
 
 		public void InitializeValues(Color c1, Color c2, Color c3)
@@ -287,6 +294,7 @@ namespace CSTimer
 				if(dig[i])
 					g.DrawRectangle(pen, r[i].X - 1, r[i].Y - 1, r[i].Width + 1, r[i].Height - 10);
 			}
+			pen.Dispose();
 		}
 
 		private void ColorButton_Click(Object sender, System.EventArgs e)
@@ -314,6 +322,7 @@ namespace CSTimer
 			cs7[0] = color1Button.BackColor = color1;
 			cs7[1] = color2Button.BackColor = color2;
 			cs7[2] = color3Button.BackColor = color3;
+			cd.Dispose();
 		}
 
 		private void OkButton_Click(Object sender, System.EventArgs e)

@@ -31,7 +31,11 @@ namespace CSTimer
 			this.c2 = c2;
 			this.c3 = c3;
 
-			// precalc values
+			// precalc values, releasing the previous ones
+			if(bgBrush != null)
+			{
+				bgBrush.Dispose(); pPen.Dispose(); aPen.Dispose(); pPen1.Dispose(); aPen1.Dispose();
+			}
 			bgBrush = new SolidBrush(c1);
 			pPen = new Pen(c2, 3);
 			aPen = new Pen(c3, 3);

@@ -372,7 +372,7 @@ namespace CSTimer
 			}
 			if(started && running && !clockMode)
 			{
-				ticks=tickTimeSpan.Ticks/10000000;
+				ticks=Math.Max(0,tickTimeSpan.Ticks/10000000);
 				if(countDown && tickTimeSpan.Ticks<1)
 				{
 					running=false;
@@ -383,6 +383,8 @@ namespace CSTimer
 					launchProgram=ad.launchProgram;repeatSec=ad.repeatSec;
 					ad.Dispose();
 					ticks=countDownSeconds;
+					tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.FromTicks(0);
+					countDownTimeSpan=TimeSpan.FromSeconds(countDownSeconds);
 				}
 			}
 			if(clockMode && alarmSet && watchAlarm)
@@ -750,8 +752,9 @@ namespace CSTimer
 				g.DrawRectangle(p2,8,8,2,2);
 				g.DrawLine(p2,9,7,9,11);
 				g.DrawLine(p2,7,10,11,10);
+				p2.Dispose();
 			}
-			g.DrawRectangle(new Pen(Color.Black),0,0,Width-1,Height-1);
+			g.DrawRectangle(Pens.Black,0,0,Width-1,Height-1);
 		}
 
 		private void ProcessCloseDown(object sender, EventArgs e)

@@ -151,6 +151,7 @@ namespace CSTimer
 			// SetData sets it.
 			minuteSpinner.Maximum = secondSpinner.Maximum = 59;
 			hourSpinner.Font = minuteSpinner.Font = secondSpinner.Font = font;
+			KeyPreview = true;
 			KeyDown += new KeyEventHandler(OnKeyDown);
 		}
 
