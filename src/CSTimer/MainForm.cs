@@ -382,9 +382,7 @@ namespace CSTimer
 					soundFile=ad.soundFile;sound=ad.sound;repeat=ad.repeat;launch=ad.launch;
 					launchProgram=ad.launchProgram;repeatSec=ad.repeatSec;
 					ad.Dispose();
-					ticks=countDownSeconds;
-					tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.FromTicks(0);
-					countDownTimeSpan=TimeSpan.FromSeconds(countDownSeconds);
+					resetItem.PerformClick();
 				}
 			}
 			if(clockMode && alarmSet && watchAlarm)
