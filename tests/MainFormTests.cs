@@ -185,7 +185,6 @@ public class MainFormTests
 		Set(f, "startTime", DateTime.Now.AddSeconds(-2));
 		Tick(f);
 		Click(f, "Stop\t2");
-		Tick(f);
 		Click(f, "Start\t1");
 		Set(f, "startTime", DateTime.Now.AddSeconds(-4));
 		Tick(f);
