@@ -256,10 +256,10 @@ namespace CSTimer
 						countDownTimeSpan=TimeSpan.FromTicks(prevTimeSpan.Ticks);
 					else
 						countDownTimeSpan=TimeSpan.FromSeconds(countDownSeconds);
-					ticks=countDownTimeSpan.Ticks/10000000;
+					ticks=countDownTimeSpan.Ticks/TimeSpan.TicksPerSecond;
 				}
 				else
-					ticks=prevTimeSpan.Ticks/10000000;
+					ticks=prevTimeSpan.Ticks/TimeSpan.TicksPerSecond;
 				password=(string)regKey.GetValue("UserData",password);
 				for(int i=0;i<keys.Length;i++)
 				{
@@ -372,7 +372,7 @@ namespace CSTimer
 			}
 			if(started && running && !clockMode)
 			{
-				ticks=Math.Max(0,tickTimeSpan.Ticks/10000000);
+				ticks=Math.Max(0,tickTimeSpan.Ticks/TimeSpan.TicksPerSecond);
 				if(countDown && tickTimeSpan.Ticks<1)
 				{
 					running=false;
@@ -511,7 +511,7 @@ namespace CSTimer
 					if(!running)
 						break;
 					running=false;
-					prevTimeSpan=TimeSpan.FromTicks(0);
+					prevTimeSpan=TimeSpan.Zero;
 					stopTime=DateTime.Now;
 					if(countDown)
 						savedTimeSpan=countDownTimeSpan-tickTimeSpan;
@@ -520,7 +520,7 @@ namespace CSTimer
 					break;
 				case 2:
 					running=false;
-					tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.FromTicks(0);
+					tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.Zero;
 					countDownTimeSpan=TimeSpan.FromSeconds(countDownSeconds);
 					if(countDown)
 						ticks=countDownSeconds;
@@ -540,7 +540,7 @@ namespace CSTimer
 					clockMode=false;
 					countDown=true;
 					running=false;
-					tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.FromTicks(0);
+					tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.Zero;
 					ticks=countDownSeconds;
 					countDownTimeSpan=TimeSpan.FromSeconds(ticks);
 					break;
@@ -555,7 +555,7 @@ namespace CSTimer
 					if(tsd.DialogResult==DialogResult.OK)
 					{
 						countDown=true;running=false;
-						tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.FromTicks(0);
+						tickTimeSpan=savedTimeSpan=prevTimeSpan=TimeSpan.Zero;
 						countDownTimeSpan=TimeSpan.FromSeconds(tsd.TotalSeconds);
 						ticks=countDownSeconds=tsd.TotalSeconds;
 						clockMode=false;
