@@ -137,14 +137,13 @@ namespace CSTimer
 		}
 		void Ticker(Object sender, System.EventArgs e)
 		{
-			const bool yes = true;
 			// ticker is a byte that resets after 26 ticks of 15 ms, so the register button changes
 			// colour about every 0.39 s.
 			ticker++;
 			if(ticker > 25)
 			{
 				ticker = 0;
-				buttonState ^= yes;
+				buttonState ^= true;
 				if(buttonState)
 					registerButton.BackColor = Color.Red;
 				else
@@ -155,7 +154,7 @@ namespace CSTimer
 			if(enlarge && dlgY <= 210)
 			{
 				dlgY++;
-				this.Height = (int)dlgY;
+				this.Height = dlgY;
 			}
 		}
 

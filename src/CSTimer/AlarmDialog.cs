@@ -267,10 +267,8 @@ public void InitializeValues(int seconds, bool clockMode, bool sound, bool repea
 
 	private void GradientTicker(Object sender, System.EventArgs e)
 	{
-		bool s = true;
-
 		if(y1 == 0)
-			grSwitched ^= s;
+			grSwitched ^= true;
 
 		if(y1 < 0)
 			y1++;
@@ -329,8 +327,6 @@ public void InitializeValues(int seconds, bool clockMode, bool sound, bool repea
 
 		Image i;
 		Graphics g;
-		int x = 0;
-		int tempy1 = y1;
 
 		int w = r.Width; // max width    
 		int h = r.Height * 2; //max height *2      
@@ -348,7 +344,7 @@ public void InitializeValues(int seconds, bool clockMode, bool sound, bool repea
 		SolidBrush b = new SolidBrush(Color.FromArgb(80, 255, 255, 0));
 		g.DrawString("ALARM", f, b, 42, 8 - y1);
 		
-		grfx.DrawImage(i, x, tempy1);
+		grfx.DrawImage(i, 0, y1);
 		f.Dispose(); b.Dispose(); g.Dispose(); i.Dispose(); grfx.Dispose();
 	}
 

@@ -318,9 +318,7 @@ namespace CSTimer
 
 		private void OnKeyDown(object sender, KeyEventArgs e)
 		{
-			string ev=null;
-			ev=e.KeyCode.ToString();
-			switch(ev)
+			switch(e.KeyCode.ToString())
 			{	
 				case "D1":
 				case "NumPad1":startItem.PerformClick();break;
