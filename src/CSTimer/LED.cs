@@ -16,8 +16,8 @@ namespace CSTimer
 		/// </summary>
 		Color c1, c2, c3;
 		/// <summary>
-		/// Judging by the coordinates: s1 is the top segment, s2 upper left, s3 upper right, s4
-		/// middle, s5 lower left, s6 lower right and s7 the bottom.
+		/// s1 is the top segment, s2 upper left, s3 upper right, s4 middle, s5 lower left, s6
+		/// lower right and s7 the bottom.
 		/// </summary>
 		bool s1, s2, s3, s4, s5, s6, s7;
 		int height = 33, width;
